@@ -1,0 +1,45 @@
+/*
+ * Provides an inline font-size picker. The editor takes its template from FontEditorResource, and
+ * that template's combo box is filled with fixed sizes when it loads.
+ */
+using System.Collections.ObjectModel;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace DragAndDrop
+{
+    public class FontSizeEditor : System.Activities.Presentation.PropertyEditing.PropertyValueEditor
+    {
+        private FontEditorResource rs = new FontEditorResource();
+
+        public FontSizeEditor()
+        {
+            InlineEditorTemplate = rs["FontSizeInLineEditor"] as DataTemplate;
+        }
+    }
+
+    public partial class FontEditorResource : ResourceDictionary
+    {
+        public FontEditorResource()
+        {
+            this.InitializeComponent();
+        }
+
+        /// <summary>
+        /// Builds a new list each time the combo box loads, with seventeen fixed sizes from 6 to
+        /// 40.
+        /// </summary>
+        private void ComboBox_Loaded(object sender, RoutedEventArgs e)
+        {
+            ComboBox comboBox = sender as ComboBox;
+            if (comboBox != null)
+            {
+                ObservableCollection<uint> sizes = new ObservableCollection<uint>()
+                {
+                    6,8,12,14,16,18,20,22,24,26,28,30,32,34,36,38,40
+                };
+                comboBox.ItemsSource = sizes;
+            }
+        }
+    }
+}
