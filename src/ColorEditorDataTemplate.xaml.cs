@@ -16,4 +16,12 @@ namespace DragAndDrop
             InlineEditorTemplate = res["ColorInLineEditor"] as DataTemplate;
         }
     }
+
+    public partial class ColorEditorResource : ResourceDictionary
+    {
+        public ColorEditorResource()
+        {
+            this.InitializeComponent();
+        }
+    }
 }

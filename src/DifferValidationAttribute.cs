@@ -68,4 +68,15 @@ namespace DragAndDrop
            
         }
     }
+
+    /// <summary>
+    /// Sign of the comparison that DifferValidationAttribute makes, the annotated value being its
+    /// subject.
+    /// </summary>
+    public enum IfEnum
+    {
+        Equal,
+        LessThan,
+        MoreThan
+    }
 }

@@ -645,4 +645,9 @@ namespace DragAndDrop
 
 		#endregion
 	}
+
+	/// <summary>
+	/// Handler of the PlacementChanged events of the panel and of the view models.
+	/// </summary>
+	public delegate void PlacementChangedEventHandler(object sender, PlacementChangedEventArgs e);
 }
