@@ -100,7 +100,7 @@ namespace DragAndDrop
         // Using a DependencyProperty as the backing store for SelectedModel.  This enables animation, styling, binding, etc...
         public static readonly DependencyProperty SelectedModelProperty =
             DependencyProperty.Register("SelectedModel", typeof(DragAndDropBasicControlViewModel),
-            typeof(DragAndDropControl), new FrameworkPropertyMetadata(null));
+            typeof(DragAndDropControl), new FrameworkPropertyMetadata(null, OnSelectedModelChanged));
 
 
         /// <summary>
