@@ -1,6 +1,6 @@
 /*
  * Validates the annotated property by comparing it with another property of the same object, read
- * by reflection when validation runs, or with a fixed decimal given in the attribute. Both sides
+ * by reflection when validation runs, or with a fixed number given in the attribute. Both sides
  * are converted to decimal and compared according to the IfEnum sign. A failed comparison, or any
  * other sign value, returns the stored error message.
  */
@@ -23,11 +23,11 @@ namespace DragAndDrop
             ErrorMessage = errorMsg;
         }
 
-        public DifferValidationAttribute(decimal otherValue, IfEnum sign, string errorMsg)
+        public DifferValidationAttribute(double otherValue, IfEnum sign, string errorMsg)
         {
             _sign = sign;
             _otherPropertyName = string.Empty;
-            _otherValue = otherValue;
+            _otherValue = Convert.ToDecimal(otherValue);
             ErrorMessage = errorMsg;
         }
 
