@@ -72,6 +72,23 @@ namespace DragAndDrop.Example
         private uint _scaleLines = 7;
         private string _format = "0.0";
 
+        public GaugeViewModel()
+        {
+        }
+
+        /// <summary>
+        /// The base copies position, size and PropChange; this copies the gauge's own values.
+        /// </summary>
+        public GaugeViewModel(GaugeViewModel source)
+            : base(source)
+        {
+            Value = source.Value;
+            Name = source.Name;
+            Background = source.Background;
+            ScaleLines = source.ScaleLines;
+            Format = source.Format;
+        }
+
         [UserEditable]
         public override double Width
         {
@@ -133,19 +150,7 @@ namespace DragAndDrop.Example
 
         public override DragAndDropBasicControlViewModel CopyModel(DragAndDropBasicControlViewModel model)
         {
-            GaugeViewModel source = (GaugeViewModel)model;
-            return new GaugeViewModel
-            {
-                X = source.X,
-                Y = source.Y,
-                Width = source.Width,
-                Height = source.Height,
-                Value = source.Value,
-                Name = source.Name,
-                Background = source.Background,
-                ScaleLines = source.ScaleLines,
-                Format = source.Format
-            };
+            return new GaugeViewModel((GaugeViewModel)model);
         }
 
         private void Set<T>(ref T field, T value, [CallerMemberName] string property = null)
