@@ -1,14 +1,16 @@
 /*
  * Hosts the designer as a program using the library does: it hands DragAndDropControl a palette
  * of view-model types, a template selector and a collection of placed models, and puts the style
- * that the view model's DragAndDropView attribute names into the application's resources. WPF
- * runs on Windows only.
+ * that the view model's DragAndDropView attribute names and the delete thumb's template into the
+ * application's resources. WPF runs on Windows only.
  */
 using System;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 using System.Windows.Media;
 using System.Xml.Linq;
@@ -22,6 +24,7 @@ namespace DragAndDrop.Example
         {
             Application app = new Application();
             app.Resources.Add("GaugeStyle", CreateGaugeStyle());
+            app.Resources.Add("CancelAdornerControlTemplate", CreateCancelTemplate());
 
             DragAndDropControl designer = new DragAndDropControl
             {
@@ -53,6 +56,23 @@ namespace DragAndDrop.Example
             style.Setters.Add(new Setter(ArcGauge.NumberOfScaleLinesProperty, new Binding("ScaleLines")));
             style.Setters.Add(new Setter(ArcGauge.DisplayFormatStringProperty, new Binding("Format")));
             return style;
+        }
+
+        /// <summary>
+        /// The delete thumb that ResizingAdorner puts on a selected control: an "X" on the thumb's
+        /// background.
+        /// </summary>
+        private static ControlTemplate CreateCancelTemplate()
+        {
+            FrameworkElementFactory text = new FrameworkElementFactory(typeof(TextBlock));
+            text.SetValue(TextBlock.TextProperty, "X");
+            text.SetValue(TextBlock.ForegroundProperty, new TemplateBindingExtension(Control.ForegroundProperty));
+            text.SetValue(FrameworkElement.HorizontalAlignmentProperty, HorizontalAlignment.Center);
+            text.SetValue(FrameworkElement.VerticalAlignmentProperty, VerticalAlignment.Center);
+            FrameworkElementFactory border = new FrameworkElementFactory(typeof(Border));
+            border.SetValue(Border.BackgroundProperty, new TemplateBindingExtension(Control.BackgroundProperty));
+            border.AppendChild(text);
+            return new ControlTemplate(typeof(Thumb)) { VisualTree = border };
         }
     }
 
