@@ -243,7 +243,7 @@ namespace DragAndDrop
 
         public PropertyDescriptorCollection GetProperties(Attribute[] attributes)
         {
-            return TypeDescriptor.GetProperties(this, attributes);
+            return TypeDescriptor.GetProperties(this, attributes, true);
         }
 
         public virtual PropertyDescriptorCollection GetProperties()

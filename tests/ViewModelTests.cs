@@ -9,11 +9,14 @@ namespace DragAndDrop.Tests
     public class ViewModelTests
     {
         [Fact]
-        public void GetProperties_keeps_only_the_UserEditable_properties()
+        public void GetProperties_keeps_only_the_UserEditable_properties_and_answers_a_filtered_lookup()
         {
             var names = new TestViewModel().GetProperties().Cast<PropertyDescriptor>().Select(p => p.Name);
 
             Assert.Equal(new[] { "Count", "Maximum", "Minimum" }, names.OrderBy(n => n));
+
+            var filtered = TypeDescriptor.GetProperties(new TestViewModel(), new Attribute[] { BrowsableAttribute.Yes });
+            Assert.NotNull(filtered.Find("Count", false));
         }
 
         [Fact]
