@@ -93,6 +93,8 @@ namespace DragAndDrop
             // Drops every previous group, including the one the constructor added, so only
             // categories found in the new source remain.
             _categoriesDictionary.Clear();
+            if (newValue == null)
+                return;
             
             foreach (var obj in newValue)
             {
@@ -315,7 +317,6 @@ namespace DragAndDrop
 
             if (itemStyle == null)
             {
-                MessageBox.Show("Style null");
                 listBox.ItemContainerStyle = style;
             }
             else
