@@ -148,8 +148,10 @@ namespace DragAndDrop
                     }
 
                     // Only collections that raise change notifications get incremental updates
-                    // after this; dragControl_Unloaded detaches the handler from the current
-                    // ItemsSource.
+                    // after this; the replaced collection is detached here, and
+                    // dragControl_Unloaded detaches the handler from the current ItemsSource.
+                    if (e.OldValue is INotifyCollectionChanged)
+                        (e.OldValue as INotifyCollectionChanged).CollectionChanged -= control.OnItemSourceCollectionChanged;
                     if (e.NewValue is INotifyCollectionChanged)
                     {
                         (e.NewValue as INotifyCollectionChanged).CollectionChanged += control.OnItemSourceCollectionChanged;
@@ -162,7 +164,7 @@ namespace DragAndDrop
         /// <summary>
         /// Raised just before this control writes to ItemsSource itself, so the CollectionChanged
         /// that the write raises is ignored instead of adding or removing a second view; that one
-        /// ignored notification resets it.
+        /// ignored notification resets it, and it is reset after a write that raised none.
         /// </summary>
         bool actionFromWithin = false;
         void OnItemSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
@@ -306,7 +308,7 @@ namespace DragAndDrop
 
             var vmattr = attr.FirstOrDefault(o => true) as DragAndDropViewAttribute;
 
-            object obj = Activator.CreateInstance(vmattr.View);
+            object obj = vmattr == null ? null : Activator.CreateInstance(vmattr.View);
             if (obj is UserControl)
             {
                 control = obj as UserControl;
@@ -339,6 +341,7 @@ namespace DragAndDrop
                             // model on the panel.
                             actionFromWithin = true;
                             (ItemsSource as IList).Add(viewModel);
+                            actionFromWithin = false;
                         }
                     }
                 }
@@ -359,6 +362,7 @@ namespace DragAndDrop
                 {
                     actionFromWithin = true;
                     (ItemsSource as IList).Remove(viewModel);
+                    actionFromWithin = false;
                 }
             }
         }
@@ -565,7 +569,8 @@ namespace DragAndDrop
         /// <summary>
         /// Reads DragAndDropViewAttribute from the type, including inherited attributes, creates
         /// its View and applies the resource named by its Style when one is found. Returns null for
-        /// a null type, a failed attribute read, or a View that cannot be created as a UserControl.
+        /// a null type, a failed attribute read, a type without the attribute, or a View that
+        /// cannot be created as a UserControl.
         /// </summary>
         private UserControl CreateViewFormViewAtrr(Type viewModelType)
         {
@@ -584,6 +589,8 @@ namespace DragAndDrop
                 }
 
                 var attr = attrs.FirstOrDefault(o => true) as DragAndDropViewAttribute;
+                if (attr == null)
+                    return control;
                 string styleKey = attr.Style;
                 try
                 {
@@ -642,6 +649,8 @@ namespace DragAndDrop
                     }
 
                     var vmetadata = attrs.FirstOrDefault(o => true) as DragAndDropViewAttribute;
+                    if (vmetadata == null)
+                        return;
                     viewModelType = vmetadata.View;
                     try
                     {
