@@ -1,7 +1,7 @@
 /*
  * Hosts designer elements on a canvas and lets the user select, drag, drop in and delete them. A
  * new element is handed over through InputObject and placed when the pointer enters with the left
- * button held. Mouse down picks the UserControl under the pointer, mouse move makes it follow, and
+ * button held. Mouse down picks the element under the pointer, mouse move makes it follow, and
  * mouse up reports the final position through PlacementChanged. The selected element carries a
  * ResizingAdorner whose delete request removes it. The mouse handlers share _draggedElement, the
  * hotspot offsets and SelectedItem, and SelectControl and DeselectControl are paired so the
@@ -302,9 +302,10 @@ namespace DragAndDrop
                     OnItemAddedChanged(InputObject);
 
 					// The hotspot is the right edge, half-way down; an 80 by 40 element with the
-					// mouse at 100,100 moves to left 20, top 80 on the first mouse move.
-					_controlOffsetX = InputObject.Width;
-					_controlOffsetY = InputObject.Height / 2;
+					// mouse at 100,100 moves to left 20, top 80 on the first mouse move. An element
+					// with no Width or Height set is held by its top-left corner instead.
+					_controlOffsetX = double.IsNaN(InputObject.Width) ? 0 : InputObject.Width;
+					_controlOffsetY = double.IsNaN(InputObject.Height) ? 0 : InputObject.Height / 2;
 
 					// Until the first mouse move, the element sits with its top-left corner at the
 					// pointer.
@@ -346,12 +347,12 @@ namespace DragAndDrop
                 top = Canvas.GetTop(element);
                 left = Canvas.GetLeft(element);
 
-				if (top < 0)
+				if (top < 0 || double.IsNaN(top))
                 {
                     top = 0;
                 }
 
-                if (left < 0)
+                if (left < 0 || double.IsNaN(left))
                 {
                     left = 0;
                 }
@@ -491,8 +492,8 @@ namespace DragAndDrop
 		/// find hit object from list, based on position p.
 		/// </summary>
 		/// <param name="p">Mouse Position</param>
-		/// <returns>UserControl that was hit</returns>
-        private UserControl HitSprite(Point p)
+		/// <returns>Panel child that was hit</returns>
+        private ContentControl HitSprite(Point p)
         {      
             //Hit test to find out the child that was clicked:
             HitTestResult hitResult = VisualTreeHelper.HitTest(this, p);
@@ -502,25 +503,25 @@ namespace DragAndDrop
 
             // User clicked one of our sprites - need to make sure we get the parent since
             // the visual hit is probably one of the children of the sprite.
-            UserControl diagram_element = GetVisualParent(hitResult.VisualHit);
+            ContentControl diagram_element = GetVisualParent(hitResult.VisualHit);
             return diagram_element;
         }
 
 		/// <summary>
-		/// Method to get the visual parent of a UserControl in current list.
+		/// Method to get the visual parent of a ContentControl in current list.
 		/// </summary>
 		/// <param name="element">calling element.</param>
-		/// <returns>Parent Element as UserControl.</returns>
-        private UserControl GetVisualParent(DependencyObject element)
+		/// <returns>Parent Element as ContentControl.</returns>
+        private ContentControl GetVisualParent(DependencyObject element)
         {
-            // Walks up from the hit visual to the nearest UserControl, so a TextBlock inside an
-            // element resolves to that element; the result is null when no ancestor is a
-            // UserControl.
-            while (element != null && !(element is UserControl))
+            // Walks up from the hit visual to the panel's own child, so a TextBlock inside an
+            // element resolves to that element; the result is null when that child is not a
+            // ContentControl.
+            while (element != null && VisualTreeHelper.GetParent(element) != this)
             {
                 element = VisualTreeHelper.GetParent(element);
             }
-            return (UserControl)element;
+            return element as ContentControl;
         }
 
 		/// <summary>
