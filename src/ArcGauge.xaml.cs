@@ -289,6 +289,7 @@ namespace DragAndDrop
 				displayCanvas.Children.Remove(l);
 			}
 			lineList.Clear();
+			marksList.Clear();
 
 			// End ticks and labels at -150 and 150 are added first; the loop below fills in the
 			// rest.

@@ -120,7 +120,7 @@ namespace DragAndDrop
             StackPanel mainPanel;
             TextBlock objectName;
             // Two or more categories get one Expander each; a single category skips expanders and
-            // shows its rows directly.
+            // shows its rows directly; an object with no properties leaves the grid blank.
             if (propertySource.Count > 1)
             {
                 mainPanel = new StackPanel() { Orientation = Orientation.Vertical };
@@ -133,7 +133,7 @@ namespace DragAndDrop
                 }
                 this.Children.Add(mainPanel);
             }
-            else //only one category
+            else if (propertySource.Count == 1) //only one category
             {
                 mainPanel = new StackPanel() { Orientation = Orientation.Vertical };
                 objectName = GetSelectedObjectName();

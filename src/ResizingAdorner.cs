@@ -177,12 +177,11 @@ namespace DragAndDrop
           double width;
           double height;
           double trueHorizontalChange, trueVerticalChange;
+          EnforceSize(adornedElement);
           double oldHeight = adornedElement.Height;
           double oldTop = Canvas.GetTop(adornedElement);
           double oldLeft = Canvas.GetLeft(adornedElement);
           double changeAmount = double.NaN;
-
-          EnforceSize(adornedElement);
 
           // Vertical change is negated because dragging up, a negative VerticalChange, must grow
           // the height. Example: +6 horizontal and -10 vertical give changeAmount (10 + 6) / 2 =
