@@ -426,8 +426,8 @@ namespace DragAndDrop
 
 			// RotateTransform angles turn clockwise in degrees, so -150 lands lower left and 150
 			// lower right, matching the label placement.
-			RotateTransform barAgle = new RotateTransform(angleValue);
-			group.Children.Add(barAgle);
+			RotateTransform barAngle = new RotateTransform(angleValue);
+			group.Children.Add(barAngle);
 			newLine.RenderTransform = group;
 
 			return newLine;

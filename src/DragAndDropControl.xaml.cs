@@ -249,14 +249,14 @@ namespace DragAndDrop
         }
 
         /// <summary>
-        /// Gets the view from CreateViewFormViewAtrr and returns false when none can be made. Only
-        /// DragAndDropBasicControlViewModel instances are positioned and set as the DataContext; a
-        /// model with X = 40 and Y = 120 yields Canvas.Left = 40 and Canvas.Top = 120. Any other
-        /// object gets a bare view with no DataContext.
+        /// Gets the view from CreateViewFromViewAttribute and returns false when none can be made.
+        /// Only DragAndDropBasicControlViewModel instances are positioned and set as the
+        /// DataContext; a model with X = 40 and Y = 120 yields Canvas.Left = 40 and Canvas.Top =
+        /// 120. Any other object gets a bare view with no DataContext.
         /// </summary>
         private bool CreateUserControl(object contextClass, out UserControl control)
         {
-            control = CreateViewFormViewAtrr(contextClass.GetType());
+            control = CreateViewFromViewAttribute(contextClass.GetType());
             if (control == null)
                 return false;
             if (contextClass is DragAndDropBasicControlViewModel)
@@ -275,7 +275,7 @@ namespace DragAndDrop
         /// reported X and Y to ChangePlacement on the view's DataContext; views without such a
         /// model are left alone.
         /// </summary>
-        void OnDropPanelPlacementChanced(object sender, PlacementChangedEventArgs e)
+        void OnDropPanelPlacementChanged(object sender, PlacementChangedEventArgs e)
         {
             if (e.MovedObject is UserControl)
             {
@@ -293,7 +293,7 @@ namespace DragAndDrop
 
         }
 
-        private void CreateUserControlFormVM(Type viewModelType, out UserControl control)
+        private void CreateUserControlFromViewModel(Type viewModelType, out UserControl control)
         {
             object[] attr;
             try
@@ -572,7 +572,7 @@ namespace DragAndDrop
         /// a null type, a failed attribute read, a type without the attribute, or a View that
         /// cannot be created as a UserControl.
         /// </summary>
-        private UserControl CreateViewFormViewAtrr(Type viewModelType)
+        private UserControl CreateViewFromViewAttribute(Type viewModelType)
         {
             UserControl control = null;
             Style s = null;

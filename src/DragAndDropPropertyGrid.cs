@@ -99,7 +99,7 @@ namespace DragAndDrop
                         // the real property even when its row shows different text.
                         dadgrid.SetEditorBinding(prop.Name, editor);
                     }
-                    dadgrid.InitializedUserInterface();
+                    dadgrid.InitializeUserInterface();
                 }
             }
         }
@@ -115,7 +115,7 @@ namespace DragAndDrop
             binding.Mode = BindingMode.TwoWay;
             editor.SetBinding(PropertyEditor.EditedValueProperty, binding);
         }
-        private void InitializedUserInterface()
+        private void InitializeUserInterface()
         {
             StackPanel mainPanel;
             TextBlock objectName;
@@ -138,7 +138,7 @@ namespace DragAndDrop
                 mainPanel = new StackPanel() { Orientation = Orientation.Vertical };
                 objectName = GetSelectedObjectName();
                 if (objectName != null) mainPanel.Children.Add(objectName);
-                mainPanel.Children.Add(CreateProperyListPanel(propertySource.FirstOrDefault().Value));
+                mainPanel.Children.Add(CreatePropertyListPanel(propertySource.FirstOrDefault().Value));
                 this.Children.Add(mainPanel);
             }
         }
@@ -148,7 +148,7 @@ namespace DragAndDrop
         /// true, the editor, added last, takes the remaining width. Any exception while building
         /// the rows makes the method return null instead of a partial list.
         /// </summary>
-        StackPanel CreateProperyListPanel(Dictionary<string, PropertyEditor> propList)
+        StackPanel CreatePropertyListPanel(Dictionary<string, PropertyEditor> propList)
         {
             StackPanel listPanel = new StackPanel();
             try
@@ -188,7 +188,7 @@ namespace DragAndDrop
             {
                 Header = categoryName,
                 IsExpanded = true,
-                Content = CreateProperyListPanel(propList),
+                Content = CreatePropertyListPanel(propList),
                 Foreground = Foreground,
                 Margin = new Thickness(0, 0, 0, 3)
             };

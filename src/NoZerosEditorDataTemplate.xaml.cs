@@ -56,7 +56,7 @@ namespace DragAndDrop
                 // format.
                 if (uint.TryParse(obj.Text, out val))
                 {
-                    CovertToStringFormat(v, val);
+                    ConvertToStringFormat(v, val);
                 }
             }
         }
@@ -103,7 +103,7 @@ namespace DragAndDrop
             }
         }
 
-        private void CovertToStringFormat(System.Activities.Presentation.PropertyEditing.PropertyValue prop, uint zerosNo)
+        private void ConvertToStringFormat(System.Activities.Presentation.PropertyEditing.PropertyValue prop, uint zerosNo)
         {
             // Only a property already holding a string is rewritten. Each pass appends the digit
             // 0, so 3 gives "0.000" and 0 gives "0.".

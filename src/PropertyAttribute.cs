@@ -26,7 +26,7 @@ namespace DragAndDrop
     /// </summary>
     public class DragAndDropViewAttribute : Attribute
     {
-         #region fildsView
+         #region fields
 
         private Type _view;
 
@@ -92,7 +92,7 @@ namespace DragAndDrop
     /// </summary>
     public class DragAndDropBlockRepresentation : Attribute
     {
-        #region fildsView
+        #region fields
 
         private string _resourceName;
         
@@ -121,7 +121,7 @@ namespace DragAndDrop
 
     public class PropertyEditorAttribute : Attribute
     {
-        #region fildsView
+        #region fields
 
         private object Parameter;
         private Type _editor;

@@ -230,7 +230,7 @@ namespace DragAndDrop
           double oldLeft = Canvas.GetLeft(adornedElement);
           double oldHeight = adornedElement.Height;
           double oldTop = Canvas.GetTop(adornedElement);
-          double trueHortizontalChange, trueVerticalChange;
+          double trueHorizontalChange, trueVerticalChange;
           double changeAmount = double.NaN;
 
           // Both components are negated, so dragging up and to the left grows the element.
@@ -239,16 +239,16 @@ namespace DragAndDrop
 
           if (propChange)
           {
-            trueVerticalChange = trueHortizontalChange = changeAmount;
+            trueVerticalChange = trueHorizontalChange = changeAmount;
           }
           else
           {
-            trueHortizontalChange = args.HorizontalChange * -1;
+            trueHorizontalChange = args.HorizontalChange * -1;
             trueVerticalChange = args.VerticalChange * -1;
           }
 
 
-          width = Math.Max(adornedElement.Width + trueHortizontalChange, hitThumb.DesiredSize.Width);
+          width = Math.Max(adornedElement.Width + trueHorizontalChange, hitThumb.DesiredSize.Width);
           if (width <= adornedElement.MinWidth) width = adornedElement.MinWidth;
           // Left and top shift by the growth, so the bottom-right corner stays fixed.
           deltaLeft = oldLeft - (width - oldWidth);

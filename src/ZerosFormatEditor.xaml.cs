@@ -74,7 +74,7 @@ namespace DragAndDrop
             // included, falls back to "0.".
             if (uint.TryParse(value as string, out val))
             {
-                return CovertToStringFormat(val);
+                return ConvertToStringFormat(val);
             }
             return "0.";
         }
@@ -91,7 +91,7 @@ namespace DragAndDrop
             return 0;
         }
 
-        private string CovertToStringFormat(uint zerosNo)
+        private string ConvertToStringFormat(uint zerosNo)
         {
             string result = "0.";
             for (int i = 0; i < zerosNo; ++i)
