@@ -46,23 +46,23 @@ namespace DragAndDrop
         /// </summary>
         public static readonly DependencyProperty DisplayedValueProperty =
             DependencyProperty.Register("DisplayedValue", typeof(float),
-            typeof(ArcGauge), new FrameworkPropertyMetadata((float)float.NaN,OnDisplayValueChange));
+            typeof(ArcGauge), new FrameworkPropertyMetadata(float.NaN,OnDisplayValueChange));
 
         public static readonly DependencyProperty UnitStringProperty =
             DependencyProperty.Register("UnitString", typeof(string),
-            typeof(ArcGauge), new FrameworkPropertyMetadata((string)""));
+            typeof(ArcGauge), new FrameworkPropertyMetadata(""));
 
         public static readonly DependencyProperty DisplayedNameProperty =
             DependencyProperty.Register("DisplayedName", typeof(string),
-            typeof(ArcGauge), new FrameworkPropertyMetadata((string)"Nazwa Parametru"));
+            typeof(ArcGauge), new FrameworkPropertyMetadata("Nazwa Parametru"));
 
         public static readonly DependencyProperty DescriptionProperty =
             DependencyProperty.Register("Description", typeof(string),
-            typeof(ArcGauge), new FrameworkPropertyMetadata((string)""));
+            typeof(ArcGauge), new FrameworkPropertyMetadata(""));
 
         public static readonly DependencyProperty DisplayBackgroundProperty =
             DependencyProperty.Register("DisplayBackground", typeof(Brush),
-    typeof(ArcGauge), new FrameworkPropertyMetadata((Brush)Brushes.Transparent));
+    typeof(ArcGauge), new FrameworkPropertyMetadata(Brushes.Transparent));
 
 		/// <summary>
 		/// Min and max both start as NaN, and every comparison with NaN is false, so
@@ -70,18 +70,18 @@ namespace DragAndDrop
 		/// </summary>
 		public static readonly DependencyProperty DisplayValueMinProperty =
             DependencyProperty.Register("DisplayValueMin", typeof(float),
-            typeof(ArcGauge), new FrameworkPropertyMetadata((float)float.NaN, OnMinMaxChanged));
+            typeof(ArcGauge), new FrameworkPropertyMetadata(float.NaN, OnMinMaxChanged));
 
 		public static readonly DependencyProperty DisplayValueMaxProperty =
             DependencyProperty.Register("DisplayValueMax", typeof(float),
-            typeof(ArcGauge), new FrameworkPropertyMetadata((float)float.NaN, OnMinMaxChanged));
+            typeof(ArcGauge), new FrameworkPropertyMetadata(float.NaN, OnMinMaxChanged));
 		
         /// <summary>
         /// Shares the min/max callback, so a new format rebuilds all labels.
         /// </summary>
         public static readonly DependencyProperty DisplayFormatStringProperty =
 	        DependencyProperty.Register("DisplayFormatString", typeof(string),
-	        typeof(ArcGauge), new FrameworkPropertyMetadata((string)"", OnMinMaxChanged));
+	        typeof(ArcGauge), new FrameworkPropertyMetadata("", OnMinMaxChanged));
 
 		/// <summary>
 		/// Count of major ticks including both ends; values below 2 leave the drawn scale
@@ -239,7 +239,7 @@ namespace DragAndDrop
 				// Maps linearly onto -150..150, so min gives -150, max gives 150 and the midpoint
 				// gives 0; with range 0..100, a value of 75 gives 150 * (150 - 100) / 100 = 75
 				// degrees.
-				return ((float)(150d)) * (2 * value - DisplayValueMax - DisplayValueMin) / (DisplayValueMax - DisplayValueMin);
+				return 150f * (2 * value - DisplayValueMax - DisplayValueMin) / (DisplayValueMax - DisplayValueMin);
 			}
 			else return 0;
 		}

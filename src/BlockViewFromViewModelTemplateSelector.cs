@@ -26,8 +26,7 @@ namespace DragAndDrop
                 var attr = attribs.FirstOrDefault() as DragAndDropBlockRepresentation;
                 if (attr != null)
                 {
-                    DataTemplate result= FindResource(attr.ResourceName);
-                    return result;
+                    return FindResource(attr.ResourceName);
                 }
                 else return null;
             } 

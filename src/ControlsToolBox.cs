@@ -233,7 +233,7 @@ namespace DragAndDrop
                 foreach (var kvp in _categoriesDictionary)
                 {
                     CreateRow();
-                    var expander = CreateCategoryExpander(kvp.Key, (IEnumerable<object>) kvp.Value);
+                    var expander = CreateCategoryExpander(kvp.Key, kvp.Value);
                     Grid.SetRow(expander,nextRow);
                     Children.Add(expander);
                     nextRow++;
@@ -253,7 +253,7 @@ namespace DragAndDrop
             var rowDef = new RowDefinition();
             // Auto height lets each row shrink and grow with its expander as it collapses and
             // expands.
-            rowDef.Height = new GridLength(1, GridUnitType.Auto);
+            rowDef.Height = GridLength.Auto;
             RowDefinitions.Add(rowDef);
         }
 

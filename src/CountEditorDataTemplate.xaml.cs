@@ -81,9 +81,8 @@ namespace DragAndDrop
 
         private void ChangeValue(TextBox textB, int val)
         {
-            string temp = textB.Text;
             int number;
-            if (int.TryParse(temp, out number))
+            if (int.TryParse(textB.Text, out number))
             {
                 // Zero is not stepped below, but other values move freely, so a typed -3 stepped
                 // down becomes -4.

@@ -7,7 +7,6 @@
  * PlacmentChanged, but setting X or Y directly raises nothing.
  */
 using System.Collections.Generic;
-using DragAndDrop;
 
 namespace DragAndDrop
 {

@@ -123,9 +123,7 @@ namespace DragAndDrop
           System.Windows.DependencyObject d, System.Windows.DependencyPropertyChangedEventArgs e)
 
         {
-            DragAndDropControl control;
-
-            control = d as DragAndDropControl;
+            DragAndDropControl control = d as DragAndDropControl;
 
            
 
@@ -306,7 +304,7 @@ namespace DragAndDrop
                 return;
             }
 
-            var vmattr = attr.FirstOrDefault(o => true) as DragAndDropViewAttribute;
+            var vmattr = attr.FirstOrDefault() as DragAndDropViewAttribute;
 
             object obj = vmattr == null ? null : Activator.CreateInstance(vmattr.View);
             if (obj is UserControl)
@@ -333,7 +331,7 @@ namespace DragAndDrop
                 {
                     if(ItemsSource != null)
                     {
-                        if ((ItemsSource) is IList)
+                        if (ItemsSource is IList)
                         {
                             // An ObservableCollection raises CollectionChanged inside the Add call
                             // below, so the flag must be set first; otherwise
@@ -588,7 +586,7 @@ namespace DragAndDrop
                     return control;
                 }
 
-                var attr = attrs.FirstOrDefault(o => true) as DragAndDropViewAttribute;
+                var attr = attrs.FirstOrDefault() as DragAndDropViewAttribute;
                 if (attr == null)
                     return control;
                 string styleKey = attr.Style;
@@ -633,7 +631,6 @@ namespace DragAndDrop
             Style style = null;
             if (selectedItem is Type)
             {
-                viewModelType = selectedItem as Type;
                 viewModel = Activator.CreateInstance(viewModelType) as DragAndDropBasicControlViewModel;
                 if (viewModelType!=null)
                 {
@@ -648,7 +645,7 @@ namespace DragAndDrop
                         return;
                     }
 
-                    var vmetadata = attrs.FirstOrDefault(o => true) as DragAndDropViewAttribute;
+                    var vmetadata = attrs.FirstOrDefault() as DragAndDropViewAttribute;
                     if (vmetadata == null)
                         return;
                     viewModelType = vmetadata.View;
@@ -670,17 +667,16 @@ namespace DragAndDrop
                 viewModelType = selectedItem.GetType();
                 
             }
-            object contextObject = null;
-            contextObject = Activator.CreateInstance(viewModelType);
+            object contextObject = Activator.CreateInstance(viewModelType);
             // Only ContentControl results become the pending element; anything else is dropped,
             // and DropPanel.InputObject keeps its previous value.
             if(contextObject is ContentControl)
             {
                 _draggedElement = contextObject as ContentControl;
-                (_draggedElement as ContentControl).DataContext = viewModel;
+                _draggedElement.DataContext = viewModel;
                 if (style != null)
                 {
-                    (_draggedElement as ContentControl).Style = style;
+                    _draggedElement.Style = style;
                 }
 
                 // Every selection builds a new view and a new model, so each pick hands the panel

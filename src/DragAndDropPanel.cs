@@ -451,12 +451,12 @@ namespace DragAndDrop
             // that is it removed.
             if (SelectedItem != null)
             {
-                ContentControl crtl = SelectedItem;
+                ContentControl control = SelectedItem;
                 DeselectControl();
                 
-				OnItemDeletedChanged(crtl); 
+				OnItemDeletedChanged(control); 
                 
-				this.Children.Remove(crtl);
+				this.Children.Remove(control);
 
                 _draggedElement = null;
             }
@@ -471,12 +471,12 @@ namespace DragAndDrop
             // SelectedItem.
             if (this.Children.Contains(SelectedItem))
             {
-                ContentControl crtl = SelectedItem;
+                ContentControl control = SelectedItem;
                 DeselectControl();
 
-                OnItemDeletedChanged(crtl);
+                OnItemDeletedChanged(control);
                 
-				this.Children.Remove(crtl);
+				this.Children.Remove(control);
 
                 _draggedElement = null;
             }
@@ -503,8 +503,7 @@ namespace DragAndDrop
 
             // User clicked one of our sprites - need to make sure we get the parent since
             // the visual hit is probably one of the children of the sprite.
-            ContentControl diagram_element = GetVisualParent(hitResult.VisualHit);
-            return diagram_element;
+            return GetVisualParent(hitResult.VisualHit);
         }
 
 		/// <summary>

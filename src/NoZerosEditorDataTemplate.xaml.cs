@@ -89,9 +89,8 @@ namespace DragAndDrop
 
         private void ChangeValue(TextBox textB, int val)
         {
-            string temp = textB.Text;
             uint number;
-            if (uint.TryParse(temp, out number))
+            if (uint.TryParse(textB.Text, out number))
             {
                 // The step arrives as -1, and the cast turns it into uint.MaxValue, so adding it
                 // wraps round to one less: 3 becomes 2. At 0 that wrap would give uint.MaxValue,

@@ -128,9 +128,8 @@ namespace DragAndDrop
           //than the width or height of an adorner, respectively.
           double xadjust = Canvas.GetLeft(adornedElement);
           double yadjust = Canvas.GetTop(adornedElement);
-          double changeAmount = double.NaN;
 
-          changeAmount = (args.VerticalChange + args.HorizontalChange) / 2;
+          double changeAmount = (args.VerticalChange + args.HorizontalChange) / 2;
 
           double trueVerticalChange, trueHorizontalChange;
             
@@ -181,12 +180,11 @@ namespace DragAndDrop
           double oldHeight = adornedElement.Height;
           double oldTop = Canvas.GetTop(adornedElement);
           double oldLeft = Canvas.GetLeft(adornedElement);
-          double changeAmount = double.NaN;
 
           // Vertical change is negated because dragging up, a negative VerticalChange, must grow
           // the height. Example: +6 horizontal and -10 vertical give changeAmount (10 + 6) / 2 =
           // 8.
-          changeAmount = (args.VerticalChange * -1 + args.HorizontalChange) / 2;
+          double changeAmount = (args.VerticalChange * -1 + args.HorizontalChange) / 2;
 
           if (propChange)
           {
@@ -231,11 +229,10 @@ namespace DragAndDrop
           double oldHeight = adornedElement.Height;
           double oldTop = Canvas.GetTop(adornedElement);
           double trueHorizontalChange, trueVerticalChange;
-          double changeAmount = double.NaN;
 
           // Both components are negated, so dragging up and to the left grows the element.
           // Example: a step of -10, -4 gives changeAmount 7.
-          changeAmount = (args.VerticalChange * -1 + args.HorizontalChange * -1) / 2;
+          double changeAmount = (args.VerticalChange * -1 + args.HorizontalChange * -1) / 2;
 
           if (propChange)
           {
@@ -284,11 +281,10 @@ namespace DragAndDrop
           double oldHeight = adornedElement.Height;
           double oldTop = Canvas.GetTop(adornedElement);
           double trueHorizontalChange, trueVerticalChange;
-          double changeAmount = double.NaN;
 
           // Horizontal change is negated so dragging left grows the width. Only Canvas.Left moves,
           // which keeps the right edge fixed.
-          changeAmount = (args.VerticalChange + args.HorizontalChange * -1) / 2;
+          double changeAmount = (args.VerticalChange + args.HorizontalChange * -1) / 2;
 
           if (propChange)
           {

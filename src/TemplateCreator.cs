@@ -30,8 +30,7 @@ namespace DragAndDrop
             context.XmlnsDictionary.Add("vm", "vm");
             context.XmlnsDictionary.Add("v", "v");
 
-            DataTemplate template = (DataTemplate)XamlReader.Parse(body, context);
-            return template;
+            return (DataTemplate)XamlReader.Parse(body, context);
         }
     }
 }

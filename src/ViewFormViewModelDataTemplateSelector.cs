@@ -29,8 +29,7 @@ namespace DragAndDrop
                 var attr = attribs.FirstOrDefault() as DragAndDropViewAttribute;
                 if (attr != null)
                 {
-                    DataTemplate result = TemplateCreator.CreateTemplate(itemType, attr.View);
-                    return result;
+                    return TemplateCreator.CreateTemplate(itemType, attr.View);
                 }
                 else return null;
             } 

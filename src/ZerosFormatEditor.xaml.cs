@@ -59,9 +59,7 @@ namespace DragAndDrop
         {
             if (value is string)
             {
-                string test = value as string;
-                uint number = CountZeros(test);
-                return number;
+                return CountZeros(value as string);
             }
             
             return (uint)0;
