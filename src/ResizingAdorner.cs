@@ -411,18 +411,18 @@ namespace DragAndDrop
        /// double.NaN.Equals(double.NaN) is true. The maximum size is also capped at the parent's
        /// rendered size on every drag step.
        /// </summary>
-       private void EnforceSize(FrameworkElement adornerElement)
+       private void EnforceSize(FrameworkElement adornedElement)
        {
-         if (adornerElement.Width.Equals(double.NaN))
-           adornerElement.Width = adornerElement.DesiredSize.Width;
-         if (adornerElement.Height.Equals(double.NaN))
-           adornerElement.Height = adornerElement.DesiredSize.Height;
+         if (adornedElement.Width.Equals(double.NaN))
+           adornedElement.Width = adornedElement.DesiredSize.Width;
+         if (adornedElement.Height.Equals(double.NaN))
+           adornedElement.Height = adornedElement.DesiredSize.Height;
 
-         FrameworkElement parent = adornerElement.Parent as FrameworkElement;
+         FrameworkElement parent = adornedElement.Parent as FrameworkElement;
          if (parent != null)
          {
-           adornerElement.MaxHeight = parent.ActualHeight;
-           adornerElement.MaxWidth = parent.ActualWidth;
+           adornedElement.MaxHeight = parent.ActualHeight;
+           adornedElement.MaxWidth = parent.ActualWidth;
          }
 
        }
